@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -129,6 +128,9 @@ namespace GameStateManagement
             font = content.Load<SpriteFont>("SpriteFont1");
 
             song = content.Load<Song>("song");
+            // The song repeats while the game screen is up; UnloadContent stops it.
+            MediaPlayer.IsRepeating = true;
+            MediaPlayer.Play(song);
 
             bleepbloop = content.Load<SoundEffect>("placeSound");
 
@@ -329,6 +331,7 @@ namespace GameStateManagement
         // Unloads the content for the level.
         public override void UnloadContent()
         {
+            MediaPlayer.Stop();
             content.Unload();
 
             for (int i = 0; i < gridSelectors.Count; i++)
@@ -420,14 +423,14 @@ namespace GameStateManagement
                         // If the left mouse button is clicked, check if it is in a legal tile. If so, place a piece there
                         if (currentMouseState.LeftButton == ButtonState.Pressed && previousMouseState.LeftButton != ButtonState.Pressed)
                         {
-                            // The click must fall inside GridSize*64 pixels on both axes, the size
-                            // of the board render target, with 64 pixels per tile.
-                            if (currentMouseState.X < GridSize * 64 && currentMouseState.X > 0 && currentMouseState.Y < GridSize * 64 && currentMouseState.Y > 0)
+                            // The click must fall inside boardTargetRect, where Draw scales the
+                            // board render target, GridSize tiles on each side.
+                            if (boardTargetRect.Contains(currentMouseState.X, currentMouseState.Y))
                             {
                                 // Mouse X gives the column and Y gives the row. The move vector is
                                 // built as (row, column) to match GameBoard[row, column].
-                                int X = currentMouseState.X / 64;
-                                int Y = currentMouseState.Y / 64;
+                                int X = (currentMouseState.X - boardTargetRect.X) * GridSize / boardTargetRect.Width;
+                                int Y = (currentMouseState.Y - boardTargetRect.Y) * GridSize / boardTargetRect.Height;
                                 if (isLegalMove(GameBoard, Y, X, players[currentPlayer]))
                                 {
                                     PlaceTile(new Vector2(Y, X));
@@ -778,6 +781,10 @@ namespace GameStateManagement
             {
                 for (int j = 0; j < GridSize; j++)
                 {
+                    if (gameBoard[i, j].CurrentColor != null)
+                    {
+                        numTilesPerPlayer[(Color)gameBoard[i, j].CurrentColor]++;
+                    }
                     for (int k = 0; k < numPlayers; k++)
                     {
                         if (k == currentPlayer)
@@ -791,8 +798,8 @@ namespace GameStateManagement
                     }
                 }
             }
-            // This adds 100 per own tile and subtracts 100 per opposing tile as counted in
-            // numTilesPerPlayer.
+            // This adds 100 per own tile and subtracts 100 per opposing tile, as counted into
+            // numTilesPerPlayer above.
             for(int i = 0; i < numPlayers; i++)
             {
                 retVal += numTilesPerPlayer[players[i].color] * ((i == currentPlayer) ? 100 : -100);
