@@ -5,18 +5,19 @@ namespace GameStateManagement
     partial class GameplayScreen
     {
         // Links every tile of board to its orthogonal neighbours on that same board.
-        private void LinkNeighbors(ref GridTile[,] board)
+        internal static void LinkNeighbors(ref GridTile[,] board)
         {
-            for (int i = 0; i < GridSize; i++)
+            int size = board.GetLength(0);
+            for (int i = 0; i < size; i++)
             {
-                for (int j = 0; j < GridSize; j++)
+                for (int j = 0; j < size; j++)
                 {
                     board[i, j].Neighbors.Clear();
                     if (i > 0)
                     {
                         board[i, j].Neighbors.Add(board[i - 1, j]);
                     }
-                    if (i < GridSize - 1)
+                    if (i < size - 1)
                     {
                         board[i, j].Neighbors.Add(board[i + 1, j]);
                     }
@@ -24,7 +25,7 @@ namespace GameStateManagement
                     {
                         board[i, j].Neighbors.Add(board[i, j - 1]);
                     }
-                    if (j < GridSize - 1)
+                    if (j < size - 1)
                     {
                         board[i, j].Neighbors.Add(board[i, j + 1]);
                     }
