@@ -21,6 +21,8 @@ namespace GridGame
         int gridSize;
         Color color;
         Texture2D blankTexture;
+        KeyboardState keyboardState;
+        GamePadState gamePadState;
         KeyboardState previousKeyboardState;
         GamePadState previousGamePadState;
 
@@ -41,31 +43,30 @@ namespace GridGame
 
         public override void Update(GameTime gameTime)
         {
-            KeyboardState keyboardState = Keyboard.GetState();
-            GamePadState gamePadState = GamePad.GetState(playerIndex);
+            keyboardState = Keyboard.GetState();
+            gamePadState = GamePad.GetState(playerIndex);
 
             if (isActive && !paused)
             {
-                if (IsNewPress(keyboardState, gamePadState, Keys.Left, Buttons.DPadLeft, Buttons.LeftThumbstickLeft))
+                if (IsNewPress(Keys.Left, Buttons.DPadLeft, Buttons.LeftThumbstickLeft))
                 {
                     GridPosition.X--;
                 }
-                if (IsNewPress(keyboardState, gamePadState, Keys.Right, Buttons.DPadRight, Buttons.LeftThumbstickRight))
+                if (IsNewPress(Keys.Right, Buttons.DPadRight, Buttons.LeftThumbstickRight))
                 {
                     GridPosition.X++;
                 }
-                if (IsNewPress(keyboardState, gamePadState, Keys.Up, Buttons.DPadUp, Buttons.LeftThumbstickUp))
+                if (IsNewPress(Keys.Up, Buttons.DPadUp, Buttons.LeftThumbstickUp))
                 {
                     GridPosition.Y--;
                 }
-                if (IsNewPress(keyboardState, gamePadState, Keys.Down, Buttons.DPadDown, Buttons.LeftThumbstickDown))
+                if (IsNewPress(Keys.Down, Buttons.DPadDown, Buttons.LeftThumbstickDown))
                 {
                     GridPosition.Y++;
                 }
                 GridPosition = Vector2.Clamp(GridPosition, Vector2.Zero, new Vector2(gridSize - 1));
 
-                if (IsNewPress(keyboardState, gamePadState, Keys.Enter, Buttons.A, Buttons.A) ||
-                    (keyboardState.IsKeyDown(Keys.Space) && previousKeyboardState.IsKeyUp(Keys.Space)))
+                if (IsNewPress(Keys.Enter, Buttons.A) || IsNewPress(Keys.Space))
                 {
                     clicked = true;
                 }
@@ -75,11 +76,21 @@ namespace GridGame
             previousGamePadState = gamePadState;
         }
 
-        bool IsNewPress(KeyboardState keyboardState, GamePadState gamePadState, Keys key, Buttons button, Buttons stick)
+        // The key, or any of the buttons, is down now and was up in the last update.
+        bool IsNewPress(Keys key, params Buttons[] buttons)
         {
-            return (keyboardState.IsKeyDown(key) && previousKeyboardState.IsKeyUp(key)) ||
-                   (gamePadState.IsButtonDown(button) && previousGamePadState.IsButtonUp(button)) ||
-                   (gamePadState.IsButtonDown(stick) && previousGamePadState.IsButtonUp(stick));
+            if (keyboardState.IsKeyDown(key) && previousKeyboardState.IsKeyUp(key))
+            {
+                return true;
+            }
+            foreach (Buttons button in buttons)
+            {
+                if (gamePadState.IsButtonDown(button) && previousGamePadState.IsButtonUp(button))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         // An outline of the cell in the player's colour, while this selector is active.

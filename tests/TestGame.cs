@@ -55,12 +55,17 @@ namespace GridGame.Tests
 
         public static GridTile[,] Board(GameplayScreen game)
         {
-            return (GridTile[,])typeof(GameplayScreen).GetField("GameBoard", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
+            return (GridTile[,])PrivateField(game, "GameBoard");
         }
 
         public static int CurrentPlayer(GameplayScreen game)
         {
-            return (int)typeof(GameplayScreen).GetField("currentPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
+            return (int)PrivateField(game, "currentPlayer");
+        }
+
+        static object PrivateField(GameplayScreen game, string name)
+        {
+            return typeof(GameplayScreen).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
         }
 
         public void Dispose()
