@@ -305,7 +305,9 @@ namespace GameStateManagement
 
         public void initializeGameBoard()
         {
-            // 64 pixels per tile. The target is later scaled into boardTargetRect.
+            // 64 pixels per tile. The target is later scaled into boardTargetRect. A restart
+            // makes a new one, so the last game's target is released first.
+            boardRenderTarget?.Dispose();
             boardRenderTarget = new RenderTarget2D(ScreenManager.GraphicsDevice, GridSize * 64, GridSize * 64);
             // The static color list is rebuilt for each new board, so tiles know only the colors
             // in this game.
