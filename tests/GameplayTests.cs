@@ -81,6 +81,34 @@ namespace GridGame.Tests
         }
 
         [Fact]
+        public void MouseClickPlacesOnTheCellUnderThePointer()
+        {
+            TestGame.Options(4, PlayerType.Human, PlayerType.EasyAI);
+            using (TestGame test = new TestGame())
+            {
+                GameplayScreen game = test.Play();
+                GridTile[,] board = TestGame.Board(game);
+
+                // The board is drawn scaled into boardTargetRect: press on the middle of row 1,
+                // column 2 as it is on screen.
+                Rectangle window = test.Game.Window.ClientBounds;
+                int cell = game.boardTargetRect.Width / 4;
+                TestGame.Xdotool("mousemove " + (window.X + game.boardTargetRect.X + cell * 5 / 2) + " " + (window.Y + game.boardTargetRect.Y + cell * 3 / 2) + " mousedown 1");
+                try
+                {
+                    test.Update();
+                }
+                finally
+                {
+                    TestGame.Xdotool("mouseup 1");
+                }
+
+                Assert.Equal(Color.SkyBlue, board[1, 2].CurrentColor);
+                Assert.Equal(1, board.Cast<GridTile>().Count(tile => tile.CurrentColor != null));
+            }
+        }
+
+        [Fact]
         public void MediumCpuCountsTiles()
         {
             TestGame.Options(4, PlayerType.MediumAI, PlayerType.Human);

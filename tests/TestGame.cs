@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
 using System.Linq;
 using GameStateManagement;
 using Microsoft.Xna.Framework;
@@ -62,6 +64,20 @@ namespace GridGame.Tests
         {
             return (int)PrivateField(game, "currentPlayer");
         }
+
+        // Drives the display's real pointer, which the game reads for the mouse. SDL reads the
+        // pointer again only once its events are pumped, as the game loop does each frame.
+        public static void Xdotool(string arguments)
+        {
+            using (Process xdotool = Process.Start("xdotool", arguments))
+            {
+                xdotool.WaitForExit();
+            }
+            SDL_PumpEvents();
+        }
+
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern void SDL_PumpEvents();
 
         static object PrivateField(GameplayScreen game, string name)
         {
