@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
-using System.Runtime.InteropServices;
 using System.Linq;
+using System.Runtime.InteropServices;
 using GameStateManagement;
 using Microsoft.Xna.Framework;
 using PlayerType = GameStateManagement.GameplayScreen.PlayerType;
