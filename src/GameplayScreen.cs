@@ -500,14 +500,14 @@ namespace GameStateManagement
                     else
                     {
                         // Take note of all the players who still have possible moves available
-                        List<int> numPlayersWithMoves = new List<int>();
+                        List<int> playersWithMoves = new List<int>();
                         // Reached when the current player cannot move. Collect every player who
                         // still can.
                         for (int i = 0; i < numPlayers; i++)
                         {
                             if (PlayerHasLegalMoves(GameBoard, players[i]))
                             {
-                                numPlayersWithMoves.Add(i);
+                                playersWithMoves.Add(i);
                             }
                         }
 
@@ -515,10 +515,10 @@ namespace GameStateManagement
 
                         // If only one player has moves available, give the turn to that player, and just fill in whatever valid moves remain.
 
-                        if (numPlayersWithMoves.Count == 1)
+                        if (playersWithMoves.Count == 1)
                         {
-                            currentPlayer = numPlayersWithMoves[0];
-                            FillInRemainingValidMoves(numPlayersWithMoves[0]);
+                            currentPlayer = playersWithMoves[0];
+                            FillInRemainingValidMoves(playersWithMoves[0]);
                         }
                       
                         // Check to see if there are any valid moves left.... if not, Game Over.
@@ -526,22 +526,22 @@ namespace GameStateManagement
                         {
                             currentGameState = GameState.GameOver;
                             scores = ScoreBoard(GameBoard);
-                            List<int> temp = new List<int>();
+                            List<int> tileCounts = new List<int>();
                             for (int i = 0; i < scores.Count; i++)
                             {
-                                 temp.Add(scores[scores.Keys.ElementAt(i)]);
+                                 tileCounts.Add(scores[scores.Keys.ElementAt(i)]);
                             }
-                            temp.Sort();
-                            temp.Reverse();
-                            // temp holds the tile counts in descending order. There is a single
-                            // winner only if one color owns tiles or the top count is strictly
-                            // greater than the second. For example, counts 10, 10, 5 give "Draw!".
+                            tileCounts.Sort();
+                            tileCounts.Reverse();
+                            // tileCounts is in descending order. There is a single winner only if
+                            // one color owns tiles or the top count is strictly greater than the
+                            // second. For example, counts 10, 10, 5 give "Draw!".
                             // Colors with no tiles are absent from scores, so they never tie.
-                            if (temp.Count == 1 || temp[0] > temp[1])
+                            if (tileCounts.Count == 1 || tileCounts[0] > tileCounts[1])
                             {
                                 for (int i = 0; i < scores.Count; i++)
                                 {
-                                    if (scores[scores.Keys.ElementAt(i)] == temp[0])
+                                    if (scores[scores.Keys.ElementAt(i)] == tileCounts[0])
                                     {
                                         winMessage = LookupColor(scores.Keys.ElementAt(i)) + " wins!";
                                     }
