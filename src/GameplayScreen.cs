@@ -317,7 +317,7 @@ namespace GameStateManagement
                 GridGame.GridTile.ColorsPlaying.Add(players[i].color);
             }
             LegalMoves = new bool[GridSize, GridSize];
-            GameBoard = new GridGame.GridTile[GridSize        , GridSize];
+            GameBoard = new GridGame.GridTile[GridSize, GridSize];
             for (int i = 0; i < GridSize; i++)
             {
                 for (int j = 0; j < GridSize; j++)
@@ -933,7 +933,7 @@ namespace GameStateManagement
             {
                 GridGame.GridTile[,] testBoard = AddMove(gameBoard, (int)legalMoves[i].X, (int)legalMoves[i].Y, players[playerIndex].color);
 
-                scores.Add(new Vector3((int)legalMoves[i].X, (int)legalMoves[i].Y, MiniMax(testBoard, (playerIndex + 1) % numPlayers, playerIndex, searchDepth)));
+                scores.Add(new Vector3(legalMoves[i].X, legalMoves[i].Y, MiniMax(testBoard, (playerIndex + 1) % numPlayers, playerIndex, searchDepth)));
             }
             Vector3 bestMove = MaxScore(scores);
 
