@@ -709,7 +709,6 @@ namespace GameStateManagement
         private bool PlayerHasLegalMoves(GridTile[,] gameBoard, Player currentPlayer)
         {
             bool retVal = false;
-            List<Vector2> moves = new List<Vector2>();
 
             for (int i = 0; i < GridSize; i++)
             {
@@ -717,7 +716,6 @@ namespace GameStateManagement
                 {
                     if(isLegalMove(gameBoard, i, j, currentPlayer))
                     {
-                        moves.Add(new Vector2(i, j));
                         //Display Valid Moves (See 'Draw' Method)
                         LegalMoves[i, j] = true;
                         retVal = true;
@@ -922,10 +920,6 @@ namespace GameStateManagement
             // Picks out the target number of potential moves to explore in depth based on how complex the game is
             int searchDepth = ((numPlayers == 2 && GridSize > 6) || (numPlayers == 3 && GridSize > 4) || (numPlayers == 4)) ? 0 : 1;
 
-            // Rough size of the search, (GridSize^2)^(numPlayers*depth). For example, 2 players on
-            // a 6x6 board at depth 1 gives 36^2 = 1296, and depth 0 always gives 1.
-            double estimatedNumberOfAISearches = Math.Pow(Math.Pow(GridSize,2), numPlayers*searchDepth);
-
             List<Vector2> legalMoves = GetLegalMoves(gameBoard, playerIndex);
 
             List<Vector3> scores = new List<Vector3>();
@@ -1129,7 +1123,6 @@ namespace GameStateManagement
             // Look up inputs for the active player profile.
             int playerIndex = (int)ControllingPlayer.Value;
 
-            KeyboardState keyboardState = input.CurrentKeyboardStates[playerIndex];
             GamePadState gamePadState = input.CurrentGamePadStates[playerIndex];
 
             // A pad that was connected and has dropped opens the pause menu.
