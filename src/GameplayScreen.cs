@@ -565,21 +565,6 @@ namespace GameStateManagement
                 // If the game is over, wait for a restart.
                 else
                 {
-                    Dictionary<Color, int> scores = new Dictionary<Color, int>();
-                    for (int i = 0; i < numPlayers; i++)
-                    {
-                        scores.Add(players[i].color, 0);
-                    }
-                    for (int i = 0; i < GridSize; i++)
-                    {
-                        for (int j = 0; j < GridSize; j++)
-                        {
-                            if (GameBoard[i, j].CurrentColor != null)
-                            {
-                                scores[(Color)GameBoard[i, j].CurrentColor]++;
-                            }
-                        }
-                    }
                     // If B is pressed on any game controller, start a new game
                     if (GamePad.GetState(PlayerIndex.One).IsButtonDown(Buttons.B) ||
                         GamePad.GetState(PlayerIndex.Two).IsButtonDown(Buttons.B) ||
